@@ -1,0 +1,23 @@
+CREATE TABLE RoutingInfo (
+    RoutingInfoID int NOT NULL PRIMARY KEY,
+    BrandCode nvarchar(50) NULL,
+    ChainCode nvarchar(50) NULL,
+    HotelCode nvarchar(50) NULL,
+    HotelName nvarchar(200) NULL,
+    PicassoIPAddress nvarchar(500) NULL,
+    PicassoTransportType nvarchar(50) NULL,
+    PicassoDBName nvarchar(100) NULL,
+    PicassoWCFAction nvarchar(200) NULL,
+    PicassoWCFSecurityMode nvarchar(50) NULL,
+    PicassoWCFTransportClientCredentialType nvarchar(50) NULL,
+    DBServer nvarchar(200) NULL,
+    DBUser nvarchar(100) NULL,
+    DBPwd nvarchar(100) NULL,
+    HotelCodeAlt nvarchar(50) NULL,
+    BWOtaPing smallint NULL,
+    BWRewardPing smallint NULL,
+    PicassoOTA_DLL nvarchar(200) NULL,
+    NumberOfRunningThreads int NULL,
+    HotelIsActive int NULL,
+    Resent int NULL
+);
