@@ -51,6 +51,14 @@ namespace OTABlockForWebUpdateUnblock
         {
             string ReturnValue = "false";
 
+            // No parameter, or UnBlock, removes the block; Block blocks; anything else shows the help.
+            string parameter = args.Length > 0 ? args[0].ToLower() : "unblock";
+            if (parameter != "block" && parameter != "unblock")
+            {
+                HelpText();
+                return;
+            }
+
             //Find UserID.sys file
             string userIdPath = FindUserIDSys(System.IO.Directory.GetCurrentDirectory());
             if (userIdPath == "")
@@ -189,7 +197,7 @@ namespace OTABlockForWebUpdateUnblock
                 {
                     // ReturnValue is overwritten for each hotel, so the final line prints only the
                     // last hotel's result. It prints "false" if no active hotel matched.
-                    ReturnValue = UnBlockHotel(ri);
+                    ReturnValue = parameter == "block" ? BlockHotel(ri) : UnBlockHotel(ri);
                     Console.WriteLine(ReturnValue + " - Hotelcode: " + ri.HotelCode);
                 }
             }
