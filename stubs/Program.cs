@@ -7,23 +7,28 @@ using Microsoft.Data.Sqlite;
 
 namespace Stubs
 {
-    class Program
+    public class Program
     {
         static void Main(string[] args)
         {
-            // Each given .sql file runs on one in-memory SQLite database, in the order given.
+            new SqlServerStandIn(OpenDatabase(args)).Start();
+            new PicassoDirectStandIn().Start();
+            Console.WriteLine("SQL Server stand-in on 127.0.0.1:1433, web service stand-in on " + PicassoDirectStandIn.Prefix);
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        // Runs each given .sql file on one in-memory SQLite database, in the order given.
+        public static SqliteConnection OpenDatabase(params string[] files)
+        {
             SqliteConnection db = new SqliteConnection("Data Source=:memory:");
             db.Open();
-            foreach (string file in args)
+            foreach (string file in files)
             {
                 SqliteCommand cmd = db.CreateCommand();
                 cmd.CommandText = File.ReadAllText(file);
                 cmd.ExecuteNonQuery();
             }
-            new SqlServerStandIn(db).Start();
-            new PicassoDirectStandIn().Start();
-            Console.WriteLine("SQL Server stand-in on 127.0.0.1:1433, web service stand-in on " + PicassoDirectStandIn.Prefix);
-            Thread.Sleep(Timeout.Infinite);
+            return db;
         }
     }
 }

@@ -11,15 +11,11 @@ namespace Tests
     // Starts the two stand-ins once for all tests, which run one at a time: their ports are fixed.
     public class StandIns
     {
-        public readonly SqliteConnection Db = new SqliteConnection("Data Source=:memory:");
+        public readonly SqliteConnection Db = Stubs.Program.OpenDatabase(Path.Combine(ProgramTests.Src, "RoutingInfo.sql"));
         public readonly PicassoDirectStandIn Service = new PicassoDirectStandIn();
 
         public StandIns()
         {
-            Db.Open();
-            SqliteCommand cmd = Db.CreateCommand();
-            cmd.CommandText = File.ReadAllText(Path.Combine(ProgramTests.Src, "RoutingInfo.sql"));
-            cmd.ExecuteNonQuery();
             new SqlServerStandIn(Db).Start();
             Service.Start();
         }
