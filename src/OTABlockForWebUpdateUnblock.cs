@@ -189,6 +189,14 @@ namespace OTABlockForWebUpdateUnblock
                 Console.ReadKey();
                 return;
             }
+            finally
+            {
+                // Closed on both paths, before any hotel is called.
+                if (sqlReader != null)
+                    sqlReader.Close();
+                if (conn != null)
+                    conn.Close();
+            }
             Console.WriteLine("After While loop");
 
             if (routingInfo != null && routingInfo.Count > 0)
@@ -293,8 +301,8 @@ namespace OTABlockForWebUpdateUnblock
         }
         public static string UnBlockHotel(RoutingInfo ri)
         {
-            // Any exception from building the client or from the call leaves "false". The loop in
-            // Main then goes on with the next hotel.
+            // Any exception from building the client or from the call prints its cause and leaves
+            // "false". The loop in Main then goes on with the next hotel.
             string retVal = "false";
             try
             {
@@ -310,7 +318,10 @@ namespace OTABlockForWebUpdateUnblock
                 // Uses the same uniqueID value that BlockHotel sends.
                 retVal = picassoClient.OTA_RemoveBlockOnHotel(ri.HotelCode, "087101098");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.GetBaseException().Message);
+            }
 
             return retVal;
         }
