@@ -60,7 +60,7 @@ namespace OTABlockForWebUpdateUnblock
             }
 
             //Find UserID.sys file
-            string userIdPath = FindUserIDSys(System.IO.Directory.GetCurrentDirectory());
+            string userIdPath = FindUserIDSys(Directory.GetCurrentDirectory());
             if (userIdPath == "")
             {
                 Console.WriteLine("Could not find UserID.sys file.");
@@ -69,7 +69,7 @@ namespace OTABlockForWebUpdateUnblock
             // Create IniParser object
             var fileIniData = new FileIniDataParser();
             // Create get data object
-            IniParser.Model.IniData parsedFileData = new IniParser.Model.IniData();
+            IniData parsedFileData = new IniData();
             // Each read is retried with the next comment character, because a comment style the
             // parser does not expect can make the whole read fail. The setting carries over to the
             // later reads, and only a failure with ';' ends the program.
@@ -233,7 +233,7 @@ namespace OTABlockForWebUpdateUnblock
                 // and the first segment alone is never tried.
                 for (int i = uriResult.Segments.Length; i > 0 && i > uriResult.Segments.Length - (uriResult.Segments.Length - 1) && !isfile; i--)
                 {
-                    findPath = Path.Combine(uriResult.Segments.Take(i).ToArray()).ToString();
+                    findPath = Path.Combine(uriResult.Segments.Take(i).ToArray());
 
                     if (!uriResult.IsUnc)
                     {
