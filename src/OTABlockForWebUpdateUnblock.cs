@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Data;
-using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
@@ -80,7 +79,7 @@ namespace OTABlockForWebUpdateUnblock
                 fileIniData.Parser.Configuration.CommentString="#";
                 parsedFileData = fileIniData.ReadFile(userIdPath);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 error = true;
             }
@@ -93,7 +92,7 @@ namespace OTABlockForWebUpdateUnblock
                     parsedFileData = fileIniData.ReadFile(userIdPath);
                     error = false;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     error = true;
                 }
