@@ -228,9 +228,9 @@ namespace OTABlockForWebUpdateUnblock
 
                 bool isfile = false;
                 // Walks up one directory per pass, longest path first, and stops at the first hit.
-                // The condition reduces to i > 1, so with 4 segments it tries 4, 3 and 2 segments,
-                // and the first segment alone is never tried.
-                for (int i = uriResult.Segments.Length; i > 0 && i > uriResult.Segments.Length - (uriResult.Segments.Length - 1) && !isfile; i--)
+                // With 4 segments it tries 4, 3 and 2 segments, and the first segment alone is never
+                // tried.
+                for (int i = uriResult.Segments.Length; i > 1 && !isfile; i--)
                 {
                     findPath = Path.Combine(uriResult.Segments.Take(i).ToArray());
 
